@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using FenroRen.Helpers;
-using FenroRen.Models;
 
 namespace FenroRen.Views
 {
