@@ -89,7 +89,9 @@ namespace FenroRen
 
         public void NextStep()
         {
-            MarkCurrentStepComplete();
+            // A failed install leaves its step unmarked, as Step4Installing marks it only on success.
+            if (!IsInstallationFailed)
+                MarkCurrentStepComplete();
             // Step2License calls this from ProgressManager when the bar reaches 100, so the index
             // can advance without the Next button being clicked.
             _currentStep++;
@@ -189,8 +191,10 @@ namespace FenroRen
                     };
                 }
                 // This reloads the current view, so on step 1 it re-enters Step2License and
-                // extracts the driver package again.
-                LoadCurrentStep();
+                // extracts the driver package again. The installing step is not reloaded, since a
+                // new view would start a second install beside the running one.
+                if (_currentStep != 3)
+                    LoadCurrentStep();
             }
             catch (Exception ex)
             {

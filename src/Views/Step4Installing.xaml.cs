@@ -69,6 +69,8 @@ namespace FenroRen.Views
 
                     if (success)
                         successCount++;
+                    else
+                        MessageBox.Show(GetLocalizedString("DriverInstallError", errorMsg), App.ResourceHelper.GetString("Step1Title"), MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 // The run counts as failed only when no file installed; one success out of many
                 // still counts as success.
