@@ -1,17 +1,14 @@
 using System.Windows;
 using System.Windows.Media.Imaging;
-using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Windows.Media;
 using System;
 using FenroRen.Views;
 using System.Diagnostics;
 using System.Windows.Input;
-using System.Windows.Controls.Primitives;
 using System.Reflection;
 using System.Windows.Controls;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace FenroRen
 {

@@ -4,9 +4,7 @@ using System.Reflection;
 using System.Windows.Controls;
 using System.Windows;
 using System.IO.Compression;
-using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Interop;
 using System.Windows.Threading;
 
 namespace FenroRen.Views
