@@ -157,16 +157,16 @@ namespace FenroRen
                 // The language flips between "tr" and "en"; no other value is ever assigned.
                 _currentLang = _currentLang == "tr" ? "en" : "tr";
                 ApplyLanguageDictionary(_currentLang == "tr" ? "strings.tr.xaml" : "strings.en.xaml");
-                string flagUri = _currentLang == "tr" ? "tr_flag" : "en_flag";
+                string flagName = _currentLang == "tr" ? "tr_flag" : "en_flag";
                 try
                 {
                     string assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
-                    LanguageFlagImage.Source = new BitmapImage(new Uri($"pack://application:,,,/{assemblyName};component/resources/{flagUri}.png"));
+                    LanguageFlagImage.Source = new BitmapImage(new Uri($"pack://application:,,,/{assemblyName};component/resources/{flagName}.png"));
                 }
                 catch (Exception ex)
                 {
                     LanguageFlagImage.Source = null;
-                    MessageBox.Show($"Bayrak görüntüsü yüklenemedi ({flagUri}.png): {ex.Message}", App.ResourceHelper.GetString("Step1Title"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show($"Bayrak görüntüsü yüklenemedi ({flagName}.png): {ex.Message}", App.ResourceHelper.GetString("Step1Title"), MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 UpdateStepNames();
                 HelpTextBlock.Text = App.ResourceHelper.GetString("Help");

@@ -29,10 +29,10 @@ namespace FenroRen.Views
                 foreach (var fullPath in _wizardWindow.InfFilePaths)
                 {
                     // Tam yolu dosya adı olarak gösterelim:
-                    var filePath = System.IO.Path.GetFileName(fullPath);
+                    var fileName = System.IO.Path.GetFileName(fullPath);
                     // Only the file name is shown, so two .inf files with the same name in
                     // different subfolders appear as identical entries.
-                    FilesList.Items.Add(filePath);
+                    FilesList.Items.Add(fileName);
                 }
             }
         }
