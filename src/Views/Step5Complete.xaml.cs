@@ -21,9 +21,9 @@ namespace FenroRen.Views
         }
 
         private void Finish_Click(object sender, RoutedEventArgs e)
-{
-    Application.Current.Shutdown();
-}
+        {
+            Application.Current.Shutdown();
+        }
 
         private void ContactUs_Click(object sender, RoutedEventArgs e)
         {
